@@ -30,7 +30,7 @@ public class Dam_PlayerDamageBase : Dam_SyncedDamageBase
     public Player.PlayerAgent Owner { get; set; }
 }
 
-// The local player.
+// The local player: its own BulletDamage, patched apart from the base one, so not a call to base.
 public class Dam_PlayerDamageLocal : Dam_PlayerDamageBase
 {
     public override void BulletDamage(float damage) => Health -= damage;
